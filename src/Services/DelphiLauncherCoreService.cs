@@ -124,7 +124,7 @@ public sealed class DelphiLauncherCoreService : ILauncherCoreService, IDisposabl
         if (!DllPresent) { StatusMessageEmitted?.Invoke("未找到 lgcore.dll"); return; }
         var msg = new System.Text.StringBuilder(512);
         XYY_CheckFiles("", msg, msg.Capacity);
-        StatusMessageEmitted?.Invoke(msg.ToString());
+        StatusMessageEmitted?.Invoke(PackMessage(msg.ToString()));
     }
 
     public void TriggerRepairMismatchFiles() => TriggerIntegrityScan();

@@ -123,6 +123,9 @@ public sealed class MainViewModel : ViewModelBase, IDisposable
             }
             if (savedLang.Contains('繁'))
             {
+                // Load already stored the saved language, so the setter would return at its first
+                // check; start from Simplified so that its switch runs.
+                Settings.UiLanguage = LanguageOptions[0];
                 UiLanguage = savedLang;
             }
             if (Text.WindowModes.Contains(savedMode))
@@ -236,7 +239,7 @@ public sealed class MainViewModel : ViewModelBase, IDisposable
         if (RememberPassword)
         {
             // The password is stored only when RememberPassword is on.
-            _core.SaveAccount(AccountName, Password, isCurrent: true);
+            _core.SaveAccount(AccountName, Password, remember: true);
         }
         ReloadSavedAccounts();
         PersistIni();
@@ -789,7 +792,7 @@ public sealed class MainViewModel : ViewModelBase, IDisposable
 
         RefreshServersCommand = new RelayCommand(() => _core.PingAllServers());
 
-        ScanIntegrityCommand = new RelayCommand(() => ShowToast(Text.UpToDateToast));
+        ScanIntegrityCommand = new RelayCommand(() => _core.TriggerIntegrityScan());
         RepairClientCommand = new RelayCommand(() => _core.TriggerRepairMismatchFiles());
         CleanCacheCommand = new RelayCommand(() => ShowToast("已清理着色器缓存与临时更新目录"));
         PingCdnCommand = new RelayCommand(() => _core.PingAllCdnNodes());

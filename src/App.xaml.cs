@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace XiaoYaoYouLauncher;
+
+public partial class App : Application
+{
+}
