@@ -114,6 +114,7 @@ public sealed class MainViewModel : ViewModelBase, IDisposable
             // Capture before the setters below change them.
             var savedLang = Settings.UiLanguage;
             var savedMode = Settings.WindowMode;
+            var savedArgs = Settings.LaunchArgs;
 
             RememberPassword = remember;
             AutoLogin = auto;
@@ -127,6 +128,7 @@ public sealed class MainViewModel : ViewModelBase, IDisposable
                 // check; start from Simplified so that its switch runs.
                 Settings.UiLanguage = LanguageOptions[0];
                 UiLanguage = savedLang;
+                Settings.LaunchArgs = savedArgs;
             }
             if (Text.WindowModes.Contains(savedMode))
             {
