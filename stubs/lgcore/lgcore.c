@@ -9,12 +9,17 @@
  *   server/pack/         the current client files    saved.txt           account|password
  *   launches.txt         account|server|gameRoot
  *
- * Built with gcc into a shared library named lgcore.dll. Strings are UTF-16, output buffers are
- * written 0-terminated within the capacity passed beside them, and 1 is success.
+ * Built with gcc (on Windows MinGW-w64's, by build.bat) into a library named lgcore.dll. Strings are
+ * UTF-16, output buffers are written 0-terminated within the capacity passed beside them, and 1 is
+ * success.
  */
 #define _GNU_SOURCE
 #include <dirent.h>
+#ifdef _WIN32
+#include <windows.h>
+#else
 #include <dlfcn.h>
+#endif
 #include <errno.h>
 #include <limits.h>
 #include <stdio.h>
@@ -24,7 +29,12 @@
 #include <time.h>
 #include <unistd.h>
 
+#ifdef _WIN32
+#define EXPORT __declspec(dllexport) __stdcall
+#define mkdir(path, mode) mkdir(path)
+#else
 #define EXPORT __attribute__((visibility("default")))
+#endif
 #define MAX_SESSIONS 64
 
 typedef unsigned short u16;
@@ -101,10 +111,18 @@ static const char *base_dir(void)
     static char dir[PATH_MAX];
     if (!dir[0])
     {
+#ifdef _WIN32
+        HMODULE self;
+        GetModuleHandleExA(GET_MODULE_HANDLE_EX_FLAG_FROM_ADDRESS | GET_MODULE_HANDLE_EX_FLAG_UNCHANGED_REFCOUNT,
+                           (LPCSTR)base_dir, &self);
+        GetModuleFileNameA(self, dir, sizeof dir);
+        char *slash = strrchr(dir, '\\');
+#else
         Dl_info info;
         dladdr((void *)base_dir, &info);
         if (!realpath(info.dli_fname, dir)) strcpy(dir, info.dli_fname);
         char *slash = strrchr(dir, '/');
+#endif
         if (slash) *slash = 0;
     }
     return dir;
