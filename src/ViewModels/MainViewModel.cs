@@ -341,8 +341,9 @@ public sealed class MainViewModel : ViewModelBase, IDisposable
         {
             Servers.Add(server);
         }
-        // The previous choice is kept by ServerName; if it is no longer listed, the first server
-        // is picked.
+        // The new rows take the current UI language first, so the previous choice is kept by
+        // ServerName; if it is no longer listed, the first server is picked.
+        ApplyServerLanguage();
         SelectedServer = Servers.FirstOrDefault(s => s.ServerName == keep) ?? Servers[0];
     }
 
