@@ -251,9 +251,8 @@ public sealed class DelphiLauncherCoreService : ILauncherCoreService, IDisposabl
         // why.
         if (!DllPresent) { message = "未找到 lgcore.dll"; return "ready"; }
         var msg = new System.Text.StringBuilder(1024);
-        string raw = "";
         XYY_CheckFiles(settings.InstallPath ?? "", msg, msg.Capacity);
-        raw = msg.ToString();
+        string raw = msg.ToString();
         // For example, "update|3 files" returns "update" with message "3 files". No '|' at all, or
         // a prefix other than game or update, both mean "ready".
         int bar = raw.IndexOf('|');
