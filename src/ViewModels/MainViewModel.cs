@@ -366,7 +366,7 @@ public sealed class MainViewModel : ViewModelBase, IDisposable
                 case "s2":
                     s.RegionName = tw ? "雙線二區" : "双线二区";
                     s.ServerName = tw ? "崑崙玉虛" : "昆仑玉虚";
-                    s.StatusTag = tw ? "良好" : "良好";
+                    s.StatusTag = "良好";
                     s.LoadText = tw ? "在線負載：74%" : "在线负载：74%";
                     break;
                 case "s3":
@@ -720,7 +720,7 @@ public sealed class MainViewModel : ViewModelBase, IDisposable
         });
 
         // Only "qr" selects QR login; null or any other value selects password login.
-        SwitchAuthModeCommand = new RelayCommand(p => IsQrLoginMode = (p?.ToString()) == "qr");
+        SwitchAuthModeCommand = new RelayCommand(p => IsQrLoginMode = p?.ToString() == "qr");
 
         TogglePauseCommand = new RelayCommand(() =>
         {
